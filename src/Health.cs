@@ -9,9 +9,11 @@ public class Health : NetworkBehaviour
     [SerializeField] PlayerManager playerManager;
 
     [Networked]
+    [OnChangedRender(nameof(HealthChanged))]
     [UnitySerializeField] int Networked_hp { get; set; } = 1;
 
     [Networked]
+    [OnChangedRender(nameof(HealthChanged))]
     [UnitySerializeField] int Networked_maxHp { get; set; } = 1;
 
     Slider HealthSlider;

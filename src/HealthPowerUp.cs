@@ -12,8 +12,7 @@ public class HealthPowerUp: PassiveSpell
     public override void Activate(SpellTargetObject spellTargetObject)
     {
         PlayerManager playerManager = spellTargetObject.TheOneWhoCastTheSpell.gameObject.GetComponent<PlayerManager>();
-        playerManager.MaxHealth += Health;
-        playerManager.Health += Health;
+        playerManager.MyHealth.ChangeMaxHp(Health);
         
     }
 }

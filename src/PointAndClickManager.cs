@@ -213,7 +213,7 @@ public class PointAndClickManager : NetworkBehaviour
         
         if (hit.collider != null)
         {
-            Enum.TryParse(hit.collider.gameObject.tag, out returnVal);
+            if (!Enum.TryParse(hit.collider.gameObject.tag, out returnVal)) returnVal = WhatIClick.MovableEnvironment;
             spellTargetObject.TheOneWhoCastTheSpell = gameObject;
             spellTargetObject.PlayerTarget = hit.collider.transform.gameObject;
             spellTargetObject.ClickedPos = hit.collider.transform.position;

@@ -31,7 +31,7 @@ public class PowerUp : MonoBehaviour
             // IsSubclassOf matches only derived types, not the exact base type.
             if (Spell.GetType().IsSubclassOf(typeof(PassiveSpell)))
             {
-                ((PassiveSpell) Spell).Activate(default);
+                ((PassiveSpell) Spell).Activate(new SpellTargetObject { TheOneWhoCastTheSpell = GameObject.FindGameObjectWithTag("Player") });
             }
             else if(Spell.GetType().IsSubclassOf(typeof(ActivatableSpell)))
             {

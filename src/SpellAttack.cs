@@ -69,12 +69,12 @@ public class SpellAttack : Spell
     }
 
     /// <summary>
-    /// Both bounds get 2 × clamp(Lvl−1, 1, 90). For example, Lvl 3 adds 4, and Lvl 1 or 2 adds 2.
+    /// Both bounds get 2 × clamp(Lvl−1, 0, 90). For example, Lvl 3 adds 4, Lvl 2 adds 2 and Lvl 1 adds none.
     /// </summary>
     private SpellCombatObject CalculateLvlOfSpell()
     {
         SpellCombatObject spell = DealValueSpell.spellCombatObject;
-        int i = Mathf.Clamp(DealValueSpell.Lvl -1, 1, 90) * 2;
+        int i = Mathf.Clamp(DealValueSpell.Lvl -1, 0, 90) * 2;
         spell.Values = new Vector2Int(spell.Values.x + i, spell.Values.y + i);
         return spell;
     }

@@ -26,11 +26,10 @@ public class SpellbarManager : NetworkBehaviour
 
 
 
-        // Removal itself matches by reference, so a same-named but different instance passes the
-        // name check and then removes nothing.
+        // The holders keep their own copies, so removal matches by name too.
         foreach (SpellHolder holder in spellHolderList)
         {
-            if(holder.Spell == activatableSpell)
+            if(holder.Spell != null && holder.Spell.Name == activatableSpell.Name)
             {
                 holder.Spell = null;
                 UpdateSpellDisplay();

@@ -10,6 +10,7 @@ public class TreasureChestSpawner : NetworkBehaviour
     /// for current peers.
     /// </summary>
     [Networked]
+    [OnChangedRender(nameof(GameObjectActiveStateChanged))]
     private bool Networked_IsActiveGameObject { get; set; }
 
     private void GameObjectActiveStateChanged()

@@ -9,6 +9,7 @@ using UnityEngine.UI;
 
 public class TurnbasedManager : NetworkBehaviour
 {
+    [OnChangedRender(nameof(OnChangeTurnOrder))]
     [Networked, Capacity(6)] public NetworkLinkedList<NetworkId> NetPlayerTurnOrder { get; }
     private NetworkId CurrentPlayersTurn_NetworkID;
     [SerializeField] private List<GameObject> PlayerTurnOrder;
@@ -166,7 +167,7 @@ public class TurnbasedManager : NetworkBehaviour
 
     private void RollForSpawningTreasureChest()
     {
-        if(CombatCalculator.RollDie(ChanceForTreasureChestToSpawn)) return;
+        if(!CombatCalculator.RollDie(ChanceForTreasureChestToSpawn)) return;
         
         TreasureChestSpawner.SpawnChestRpc();
     }
