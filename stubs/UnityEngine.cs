@@ -382,6 +382,8 @@ namespace UnityEngine
             pendingDestroys.Clear();
             Input.Down.Clear();
             Input.Up.Clear();
+            Input.mousePosition = default;
+            EventSystems.EventSystem.current = new EventSystems.EventSystem();
             Application.HasQuit = false;
             time = 0;
         }

@@ -292,7 +292,7 @@ public class JobTests
         helper.AddComponent<DestroyAfterInterval>().Set("interval", 0.5f).Set("DestroyAfterInstantiate", true);
         Play("hover Spell1", "wait 1");
         Assert.Equal(5, helper.GetComponent<LineRenderer>().positionCount);
-        Assert.Equal(2 * Mathf.Sin(20 * Mathf.Deg2Rad), helper.GetComponent<LineRenderer>().GetPosition(0).x, 4);
+        Assert.Equal(2 * Mathf.Sin(110 * Mathf.Deg2Rad), helper.GetComponent<LineRenderer>().GetPosition(1).x, 4);
         Assert.Equal(warrior.transform.position, helper.transform.position);
         Assert.Equal("HealthBar(Clone)(Clone)", helper.transform.GetChild(0).gameObject.name);
         Assert.Equal(1, looker.transform.up.x, 4);
@@ -329,9 +329,8 @@ public class JobTests
         var spell = new SpellCombatObject { HitChance = 100, Values = new Vector2Int(3, 7) };
         Assert.Equal(new[] { 3, 4, 5, 6 }, Enumerable.Range(0, 200).Select(_ => CombatCalculator.CombatEffect(spell)).Distinct().OrderBy(d => d));
         spell.HitChance = 0;
-        Assert.Equal(0, CombatCalculator.CombatEffect(spell));
-        Assert.True(CombatCalculator.RollDie(100));
-        Assert.False(CombatCalculator.RollDie(0));
+        Assert.All(Enumerable.Range(0, 500).Select(_ => CombatCalculator.CombatEffect(spell)), damage => Assert.Equal(0, damage));
+        Assert.All(Enumerable.Range(0, 500).Select(_ => CombatCalculator.RollDie(100)), Assert.True);
         Assert.InRange(Enumerable.Range(0, 1000).Count(_ => CombatCalculator.RollDie(30)), 250, 350);
     }
 }

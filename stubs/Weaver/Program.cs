@@ -21,6 +21,7 @@ gate.Parameters.Add(new ParameterDefinition(module.TypeSystem.String));
 gate.Parameters.Add(new ParameterDefinition(module.TypeSystem.Int32));
 gate.Parameters.Add(new ParameterDefinition(new ArrayType(module.TypeSystem.Object)));
 
+var woven = 0;
 foreach (var method in module.GetTypes().SelectMany(t => t.Methods))
 {
     var rpc = method.CustomAttributes.FirstOrDefault(a => a.AttributeType.FullName == "Fusion.RpcAttribute");
@@ -50,5 +51,6 @@ foreach (var method in module.GetTypes().SelectMany(t => t.Methods))
     code.Add(il.Create(OpCodes.Ret));
     foreach (var instruction in code) il.InsertBefore(first, instruction);
     method.Body.OptimizeMacros();
+    woven++;
 }
-assembly.Write(new WriterParameters { WriteSymbols = readSymbols });
+if (woven > 0) assembly.Write(new WriterParameters { WriteSymbols = readSymbols });
