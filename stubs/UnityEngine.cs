@@ -243,7 +243,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Transform transform => collider?.transform;
     }
 
     public struct PhysicsScene2D
