@@ -23,6 +23,7 @@ public static class TheScene
         camera.transform.position = new Vector3(0, 0, -10);
         Make("Ground").AddComponent<CircleCollider2D>().radius = 20;
         var canvas = Make("Canvas", tag: "MyUICanvas").transform;
+        canvas.position = new Vector3(640, 360); // an overlay canvas sits at the screen's centre, in pixels
 
         var info = Make("SpellInfo", canvas, active: false);
         info.AddComponent<UIFollowMouse>();

@@ -29,7 +29,7 @@ public static class CombatCalculator
     }
 
     static int DealValue(Vector2Int values){
-        return Random.Range(values.x, values.y);
+        return Random.Range(values.x, values.y + 1);
     }
 
 }

@@ -61,6 +61,7 @@ public class Health : NetworkBehaviour
 
     void HealthChanged()
     {
+        HealthSlider.maxValue = Networked_maxHp;
         Hp.text = Networked_hp + "/" + Networked_maxHp;
         HealthSlider.value = Networked_hp;
     }

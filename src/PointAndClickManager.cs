@@ -221,6 +221,7 @@ public class PointAndClickManager : NetworkBehaviour
         }
         else
         {
+            spellTargetObject.PlayerTarget = null;
             spellTargetObject.ClickedPos = MousePos;
         }
 

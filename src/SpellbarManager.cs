@@ -40,7 +40,7 @@ public class SpellbarManager : NetworkBehaviour
 
     /// <summary>
     /// A spell already on the bar by name is upgraded instead of taking a second slot; the level
-    /// goes onto the passed instance, not the one held in the bar.
+    /// goes onto the passed instance, and the one held in the bar takes the same level.
     /// </summary>
     public void AddSpell(ActivatableSpell activatableSpell)
     {
@@ -51,6 +51,7 @@ public class SpellbarManager : NetworkBehaviour
             {
                 doIHaveTheSpell = true;
                 UpgradeSpell(activatableSpell);
+                spell.Lvl = activatableSpell.Lvl;
                 break;
             }
         }

@@ -81,11 +81,11 @@ public class TurnbasedManager : NetworkBehaviour
         if(Runner.TryFindObject(player, out NetworkObject obj))
         {
             PlayerTurnOrder.Add(obj.gameObject);
-        }
 
-        var tmp = Instantiate(UI_PlayerTurn, UI_PlayerTurn.transform.position, Quaternion.identity, TurnOrderUI_Parent.transform);
-        tmp.gameObject.GetComponent<GetImageFromChildObject>().GetImage().sprite = obj.GetComponent<PlayerManager>().SpriteOfMe;
-        PlayerTurnOrderUI.Add(tmp);
+            var tmp = Instantiate(UI_PlayerTurn, UI_PlayerTurn.transform.position, Quaternion.identity, TurnOrderUI_Parent.transform);
+            tmp.gameObject.GetComponent<GetImageFromChildObject>().GetImage().sprite = obj.GetComponent<PlayerManager>().SpriteOfMe;
+            PlayerTurnOrderUI.Add(tmp);
+        }
 
         
         if (Runner.ActivePlayers.Count() == MaxAllowedPlayerCount)
@@ -101,7 +101,12 @@ public class TurnbasedManager : NetworkBehaviour
         
         if(Runner.TryFindObject(player, out NetworkObject obj))
         {
-            PlayerTurnOrder.Remove(obj.gameObject);
+            int index = PlayerTurnOrder.IndexOf(obj.gameObject);
+            if (PlayerTurnOrder.Remove(obj.gameObject))
+            {
+                Destroy(PlayerTurnOrderUI[index]);
+                PlayerTurnOrderUI.RemoveAt(index);
+            }
         }
     }
     

@@ -35,6 +35,6 @@ public class UIPopOpEffect : MonoBehaviour
         var tmp = WorldState.GetWorldToScreenPos(target.position);
         transform.position = tmp + offset;
         var recT = GetComponent<RectTransform>();
-        recT.localPosition = new Vector3(recT.position.x, recT.position.y, 0);
+        recT.localPosition = new Vector3(recT.localPosition.x, recT.localPosition.y, 0);
     }
 }

@@ -9,6 +9,6 @@ public static class WorldState
 
     public static Vector2 GetWorldToScreenPos(Vector2 pos)
     {
-        return Camera.main.WorldToViewportPoint(pos);
+        return Camera.main.WorldToScreenPoint(pos);
     }
 }

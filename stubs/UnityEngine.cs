@@ -188,12 +188,6 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 p) => new((p.x - transform.position.x) / unit + pixelWidth / 2f,
             (p.y - transform.position.y) / unit + pixelHeight / 2f, p.z - transform.position.z);
-
-        public Vector3 WorldToViewportPoint(Vector3 p)
-        {
-            var screen = WorldToScreenPoint(p);
-            return new(screen.x / pixelWidth, screen.y / pixelHeight, screen.z);
-        }
     }
 
     public class Sprite : Object { }

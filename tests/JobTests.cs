@@ -52,6 +52,8 @@ public class JobTests
         Assert.Null(GameObject.Find("ClassMenu(Clone)"));
         Assert.Contains("Player Warrior at (-4.0, 0.0) hp 30/30", Screen);
         Assert.Contains("Wating for players 1/2", Screen);
+        TurnbasedManager.Instance.AddPlayerToTurnOrderRpc(new NetworkId { Raw = 99 });
+        Assert.Contains("turn order: Warrior\n", Screen);
     }
 
     [Fact]
@@ -86,6 +88,7 @@ public class JobTests
         TurnbasedManager.Instance.RemovePlayerFromTurnOrder(Character("Enemy").Object);
         Play("ui EndTurn");
         Assert.Contains("end turn shown", Screen);
+        Assert.Contains("turn order: Warrior (current)\n", Screen);
     }
 
     [Fact]
@@ -108,7 +111,7 @@ public class JobTests
     public void AnAttackSpellPaysFliesAndSendsItsDamage()
     {
         Begin("ui Warrior", "join Mage");
-        SetValues(0, 100, 3, 4);
+        SetValues(0, 100, 3, 3);
         Play("ui Spell2", "rclick", "click 4 0", "ui Spell1", "click 4 0");
         Assert.Equal(new object[] { 3 }, Host.Runner.SentRpcs.Single(r => r.Method == "OnAttackRpc").Args);
         Assert.Contains("action points 2\nspell bar: Fireball Lvl 1 cooldown 1", Screen);
@@ -121,6 +124,10 @@ public class JobTests
 
         Play("key U", "key U", "ui Spell2", "click -4 0");
         Assert.Contains("action points 1\nspell bar: Fireball Lvl 1 cooldown 1, Heal Lvl 1, ", Screen);
+
+        GameObject.Find("Ground").SetActive(false);
+        Play("ui EndTurn", "pass", "click 4 0", "ui Spell1", "click -4 2");
+        Assert.Contains("Player Warrior at (-4.0, 2.0)", Screen);
     }
 
     [Fact]
@@ -150,6 +157,10 @@ public class JobTests
         Begin("ui Warrior", "join Mage", "key K");
         Assert.Contains("Player Warrior at (-4.0, 0.0) hp 25/30", Screen);
         Assert.Contains("pop-up 5", Screen);
+        var popUp = GameObject.Find("DamagePopUp").transform.position;
+        var over = Camera.main.WorldToScreenPoint(new Vector3(-4, 0));
+        Assert.Equal(over.x, popUp.x, 3);
+        Assert.Equal(over.y + 1, popUp.y, 3);
         Assert.Equal(25, Character("Player").MyHealth.HealthUI.GetComponent<UnityEngine.UI.Slider>().value);
         Assert.Contains("Enemy Mage at (4.0, 0.0) hp 20/20", Screen);
         Assert.Equal(new object[] { 5 }, Host.Runner.SentRpcs.Single(r => r.Method == "OnAttackRpc").Args);
@@ -197,6 +208,7 @@ public class JobTests
         offers[2].ShowPowerUp(new Spell_And_Lvl(Spell(0), 2));
         offers[2].SelectPowerUp();
         Assert.Equal(2, Spell(0).Lvl);
+        Assert.Contains("spell bar: Fireball Lvl 2", Screen);
         Assert.Equal("Frostbolt", Find<SpellHolder>("Spell3").Spell.Name);
     }
 
@@ -327,7 +339,7 @@ public class JobTests
     {
         Random.InitState(1);
         var spell = new SpellCombatObject { HitChance = 100, Values = new Vector2Int(3, 7) };
-        Assert.Equal(new[] { 3, 4, 5, 6 }, Enumerable.Range(0, 200).Select(_ => CombatCalculator.CombatEffect(spell)).Distinct().OrderBy(d => d));
+        Assert.Equal(new[] { 3, 4, 5, 6, 7 }, Enumerable.Range(0, 200).Select(_ => CombatCalculator.CombatEffect(spell)).Distinct().OrderBy(d => d));
         spell.HitChance = 0;
         Assert.All(Enumerable.Range(0, 500).Select(_ => CombatCalculator.CombatEffect(spell)), damage => Assert.Equal(0, damage));
         Assert.All(Enumerable.Range(0, 500).Select(_ => CombatCalculator.RollDie(100)), Assert.True);
