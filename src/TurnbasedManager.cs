@@ -102,8 +102,9 @@ public class TurnbasedManager : NetworkBehaviour
         if(Runner.TryFindObject(player, out NetworkObject obj))
         {
             int index = PlayerTurnOrder.IndexOf(obj.gameObject);
-            if (PlayerTurnOrder.Remove(obj.gameObject))
+            if (index >= 0)
             {
+                PlayerTurnOrder.RemoveAt(index);
                 Destroy(PlayerTurnOrderUI[index]);
                 PlayerTurnOrderUI.RemoveAt(index);
             }
