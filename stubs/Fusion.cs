@@ -268,12 +268,12 @@ namespace Fusion.Internal
         int GetElementHashCode(T val);
     }
 
-    /// <summary>Marks generated code; present so that src/Fusion/CodeGen/e.cs compiles.</summary>
+    /// <summary>Marks generated code; present so that src/Fusion/CodeGen/NetworkIdReaderWriter.cs compiles.</summary>
     public class WeaverGeneratedAttribute : Attribute { }
 }
 
 namespace Fusion.Sockets
 {
-    /// <summary>Marks code kept in builds; present so that src/Fusion/CodeGen/e.cs compiles.</summary>
+    /// <summary>Marks code kept in builds; present so that src/Fusion/CodeGen/NetworkIdReaderWriter.cs compiles.</summary>
     public class PreserveInPluginAttribute : Attribute { }
 }

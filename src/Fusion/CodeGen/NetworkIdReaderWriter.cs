@@ -13,7 +13,7 @@ namespace Fusion.CodeGen
     /// </summary>
     [WeaverGeneratedAttribute]
     [PreserveInPluginAttribute]
-    internal unsafe struct e : Fusion.Internal.IElementReaderWriter<Fusion.NetworkId>
+    internal unsafe struct NetworkIdReaderWriter : Fusion.Internal.IElementReaderWriter<Fusion.NetworkId>
     {
         [WeaverGeneratedAttribute]
         public static Fusion.Internal.IElementReaderWriter<Fusion.NetworkId> Instance;
@@ -59,7 +59,7 @@ namespace Fusion.CodeGen
         {
           // Lazily creates one shared boxed instance; the check is not synchronized.
           if (Instance == null) {
-            Instance = new e();
+            Instance = new NetworkIdReaderWriter();
           }
           return Instance;
         }
