@@ -4,7 +4,7 @@ using UnityEngine;
 public struct SpellCombatObject
 {
     /// <summary>
-    /// Stored as a plain int; the shown code sets no range on it.
+    /// A percentage from 0 to 100, stored as a plain int with no range set on it.
     /// </summary>
     public int HitChance;
     public Vector2Int Values;
