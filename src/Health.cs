@@ -28,7 +28,7 @@ public class Health : NetworkBehaviour
 
         Networked_hp = Networked_maxHp;
 
-        HealthUI = Instantiate(HealthUI, new Vector3(0, 0, 0), Quaternion.identity, GameObject.FindWithTag("MyUICanvas").transform.parent);
+        HealthUI = Instantiate(HealthUI, Vector3.zero, Quaternion.identity, GameObject.FindWithTag("MyUICanvas").transform.parent);
 
         HealthUI.transform.SetParent(GameObject.FindWithTag("MyUICanvas").transform, false);
         HealthUI.transform.localScale = Vector3.one;

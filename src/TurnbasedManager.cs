@@ -139,7 +139,7 @@ public class TurnbasedManager : NetworkBehaviour
             else
             {
                 PlayerTurnOrder[i].GetComponent<PlayerManager>().CannotActRpc();
-                PlayerTurnOrderUI[i].transform.localScale = new Vector3(1f, 1f, 1f);
+                PlayerTurnOrderUI[i].transform.localScale = Vector3.one;
             }
         }
     }
