@@ -1,4 +1,4 @@
-// One short test a job of ../shared/JOBS.md, played as the example plays it: Host builds the
+// One short test for each thing the scripts let a player do, played as the example plays it: Host builds the
 // example's scene and turns the same commands into input.
 using System.IO;
 using System.Linq;
