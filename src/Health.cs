@@ -36,8 +36,6 @@ public class Health : NetworkBehaviour
         HealthSlider = HealthUI.GetComponent<Slider>();
         Hp = HealthUI.GetComponentInChildren<TextMeshProUGUI>();
 
-        HealthSlider.maxValue = Networked_maxHp;
-
         HealthChanged();
 
         if(!HasStateAuthority){
