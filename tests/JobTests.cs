@@ -1,5 +1,5 @@
-// One short test for each thing the scripts let a player do, played as the example plays it: Host builds the
-// example's scene and turns the same commands into input.
+// One short test for each thing the scripts let a player do, played as the example plays it:
+// Host builds the example's scene and turns the same commands into input.
 using System.IO;
 using System.Linq;
 using Fusion;
